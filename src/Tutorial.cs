@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Tutorial : MonoBehaviour {
+
+    public static Tutorial instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void OnMenu()
+    {
+        UIManager.instance.PlaySound(0);
+        gameObject.SetActive(false);
+        Menu.instance.gameObject.SetActive(true);
+    }
+}
