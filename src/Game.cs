@@ -400,7 +400,7 @@ public class Game : MonoBehaviour {
                 !tileFree[tileX][tileY - 1] || 
                 !tileFree[tileX + 1][tileY + 1] ||
                 !tileFree[tileX - 1][tileY + 1] ||
-                !tileFree[tileX - 1][tileY + 1] || 
+                !tileFree[tileX + 1][tileY - 1] || 
                 !tileFree[tileX - 1][tileY - 1]
                 )
             {
@@ -415,8 +415,8 @@ public class Game : MonoBehaviour {
                     tileFree[tileX + 1][tileY] &&
                     tileFree[tileX][tileY + 1] &&
                     tileFree[tileX - 1][tileY] &&
-                    tileFree[tileX][tileY - 1] ||
-                    ( ! tileFree[tileX + 1][tileY + 1] ||
+                    tileFree[tileX][tileY - 1] &&
+                    ! ( ! tileFree[tileX + 1][tileY + 1] ||
                     ! tileFree[tileX - 1][tileY + 1] ||
                     ! tileFree[tileX - 1][tileY - 1] ||
                     ! tileFree[tileX + 1][tileY - 1] )

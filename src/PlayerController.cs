@@ -668,7 +668,7 @@ public class PlayerController : MonoBehaviour
                     {
                         if (area[max + vOrH < areaWidth - 1 ? max + vOrH : areaWidth - 1][j])
                         {
-                            if (addedThisDotOrLast || j == mix || j == max)
+                            if (addedThisDotOrLast || j == miy || j == may)
                             {
                                 if (screen.transform.localRotation.z != 0)
                                 {

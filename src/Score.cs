@@ -17,7 +17,7 @@ public class Score : MonoBehaviour {
         contentRectSize = contentRect.sizeDelta;
     }
 
-    public void OnEnabled()
+    public void OnEnable()
     {
         if(FB.IsLoggedIn)
         {
