@@ -15,6 +15,8 @@ public static class Program
             Enum.TryParse(args[0], true, out language);
         }
         BeachScene scene = BeachScene.Build(language);
+        // The same seed at each start, so that a typed session plays the same way again.
+        UnityEngine.Random.InitState(1);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
