@@ -589,6 +589,11 @@ public static class PhotonNetwork
             bool isAvatar = view.gameObject == avatar;
             foreach (MonoBehaviour b in view.gameObject.GetComponents<MonoBehaviour>())
             {
+                // An object is observed from its first frame on, once its Start has run.
+                if (!b.started)
+                {
+                    continue;
+                }
                 PhotonStream stream = new PhotonStream(true, new List<object>());
                 if (Engine.Call(b, "OnPhotonSerializeView", stream, info) && isAvatar)
                 {
