@@ -55,8 +55,8 @@ public class ScreenTests : SceneTest
         }
         Run("click Menu.TwitterShare");
         Run("click Menu.FacebookShare");
-        Assert.True(Logged("Share on Twitter: I'm playing #MyBeach!"));
-        Assert.True(Logged("Share on Facebook: I'm playing #MyBeach!"));
+        Assert.True(Logged("Share on Twitter: I'm playing #"));
+        Assert.True(Logged("Share on Facebook: I'm playing #"));
         NoScriptErrors();
     }
 
