@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void RunFrame(float seconds)
         {
             Time.deltaTime = seconds * Time.timeScale;
-            Time.time += Time.deltaTime;
             Time.timeSinceLevelLoad += Time.deltaTime;
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
@@ -89,7 +88,6 @@ namespace UnityEngine
             contacts.Clear();
             Time.deltaTime = 0;
             Time.timeScale = 1;
-            Time.time = 0;
             Time.timeSinceLevelLoad = 0;
             Input.EndFrame();
             Resources.Reset();

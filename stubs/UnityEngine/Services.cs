@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public static float deltaTime;
         public static float timeScale = 1;
-        public static float time;
         public static float timeSinceLevelLoad;
     }
 
@@ -139,11 +138,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
-        }
-
         /// <summary>
         /// A sprite sheet is a folder of images, one Sprite a file, in the numeric order of their names.
         /// </summary>
@@ -170,7 +164,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         A,
         D,
         S,

@@ -24,11 +24,6 @@ namespace UnityEngine
             get { return children.Count; }
         }
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         /// <summary>
         /// Moves this object under another, keeping its world position, as the engine's default does.
         /// </summary>

@@ -110,11 +110,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public bool isPlaying;
-
         public bool Play()
         {
-            isPlaying = true;
             return true;
         }
     }
