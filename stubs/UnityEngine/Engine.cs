@@ -199,33 +199,6 @@ namespace UnityEngine
             }
         }
 
-        internal static RectTransform MakeRectTransform(GameObject go)
-        {
-            Transform old = go.transform;
-            if (old is RectTransform)
-            {
-                return (RectTransform)old;
-            }
-            RectTransform rect = new RectTransform();
-            rect.gameObject = go;
-            rect.localPosition = old.localPosition;
-            rect.localRotation = old.localRotation;
-            rect.localScale = old.localScale;
-            rect.parentTransform = old.parentTransform;
-            if (old.parentTransform != null)
-            {
-                old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = rect;
-            }
-            foreach (Transform child in old.children)
-            {
-                child.parentTransform = rect;
-                rect.children.Add(child);
-            }
-            go.components[0] = rect;
-            old.destroyed = true;
-            return rect;
-        }
-
         /// <summary>
         /// As the engine's serializer does, a script's public list or array field is never null.
         /// </summary>

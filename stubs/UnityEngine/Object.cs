@@ -162,10 +162,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(RectTransform))
-            {
-                return Engine.MakeRectTransform(this);
-            }
             Component c = (Component)Activator.CreateInstance(type, true);
             Engine.FillSerializedLists(c);
             Attach(c);
