@@ -332,24 +332,46 @@ public class BeachScene
     public string Run(string command)
     {
         string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string cantCarryOut = "can't carry out: " + command.Trim() + "\n";
+        if (words.Length < 2 && Array.IndexOf(new[] { "wait", "key", "swipe", "click", "toggle", "opponent" }, words[0]) >= 0)
+        {
+            return cantCarryOut;
+        }
         switch (words[0])
         {
             case "wait":
-                Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                float seconds;
+                if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    return cantCarryOut;
+                }
+                Wait(seconds);
                 return string.Empty;
             case "key":
-                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                KeyCode key;
+                if (!Enum.TryParse(words[1], true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+                {
+                    return cantCarryOut;
+                }
+                Input.PressKey(key);
                 Engine.RunFrame(frameTime);
                 return string.Empty;
             case "swipe":
                 Swipe(words[1]);
                 return string.Empty;
             case "click":
-                Click(words[1], words.Length > 2 ? words[2..] : new string[0]);
+                if (!Click(words[1], words.Length > 2 ? words[2..] : new string[0]))
+                {
+                    return cantCarryOut;
+                }
                 Engine.RunFrame(frameTime);
                 return string.Empty;
             case "toggle":
                 Toggle toggle = Array.Find(root.GetComponentsInChildren<Toggle>(), t => t.name == words[1]);
+                if (toggle == null)
+                {
+                    return cantCarryOut;
+                }
                 toggle.isOn = true;
                 toggleWiring[toggle](true);
                 Engine.RunFrame(frameTime);
@@ -390,23 +412,38 @@ public class BeachScene
     }
 
     /// <summary>
-    /// Calls a public method on the active component of that type, as a button does.
+    /// Calls a public method on the active component of that type, as a button does; false where the method or an argument isn't there.
     /// </summary>
-    public void Click(string target, string[] args)
+    public bool Click(string target, string[] args)
     {
         string[] parts = target.Split('.');
         MonoBehaviour component = Array.Find(root.GetComponentsInChildren<MonoBehaviour>(), c => c.GetType().Name == parts[0] && c.enabled);
         if (component == null)
         {
             Debug.LogWarning("No active " + parts[0] + " to click");
-            return;
+            return true;
         }
-        MethodInfo method = component.GetType().GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance);
+        MethodInfo method = parts.Length == 2 ? component.GetType().GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance) : null;
+        if (method == null)
+        {
+            return false;
+        }
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = new object[parameters.Length];
         for (int i = 0; i < parameters.Length; i++)
         {
-            values[i] = i < args.Length ? Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture) : parameters[i].DefaultValue;
+            if (i >= args.Length && !parameters[i].HasDefaultValue)
+            {
+                return false;
+            }
+            try
+            {
+                values[i] = i < args.Length ? Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture) : parameters[i].DefaultValue;
+            }
+            catch (SystemException)
+            {
+                return false;
+            }
         }
         try
         {
@@ -416,10 +453,11 @@ public class BeachScene
         {
             Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace);
         }
+        return true;
     }
 
     /// <summary>
-    /// Each active text's object name and text, and which screens are active.
+    /// Which screens are active, each active text's object name and text, then the active buttons and toggles.
     /// </summary>
     public string Show()
     {
@@ -439,6 +477,24 @@ public class BeachScene
                 output.AppendLine("  " + text.name + ": " + text.text.Replace("\n", " "));
             }
         }
+        output.AppendLine(Names("buttons:", root.GetComponentsInChildren<Button>(), b => b.interactable ? string.Empty : " (locked)"));
+        output.AppendLine(Names("toggles:", root.GetComponentsInChildren<Toggle>(), t => t.isOn ? " (on)" : string.Empty));
         return output.ToString();
+    }
+
+    /// <summary>
+    /// The heading, then the object name of each enabled component with what it says of its state.
+    /// </summary>
+    static string Names<T>(string heading, T[] components, Func<T, string> state) where T : Behaviour
+    {
+        List<string> names = new List<string>();
+        foreach (T component in components)
+        {
+            if (component.enabled)
+            {
+                names.Add(component.name + state(component));
+            }
+        }
+        return (heading + " " + string.Join(", ", names)).TrimEnd();
     }
 }
