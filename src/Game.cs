@@ -445,7 +445,7 @@ public class Game : MonoBehaviour {
             {
                 if(!tileFree[tileX][tileY] || !tileFree[tileX + horizontal][tileY + vertical])
                 {
-                    while(tileX!=firstX || tileY!=lastY)
+                    do
                     {
                         if(tileFree[tileX][tileY] && tileFree[tileX + horizontal][tileY + vertical])
                         {
@@ -465,6 +465,7 @@ public class Game : MonoBehaviour {
                             }
                         }
                     }
+                    while(tileX!=firstX || tileY!=lastY);
                 }
             }
 
@@ -839,8 +840,8 @@ public class Game : MonoBehaviour {
 
     public void GameOver()
     {
-        // Spawns 20 moving NPCs as the menu backdrop.
-        AddNPCs( 20, Menu.instance.NPCs, Menu.instance.items, true );
+        // Spawns 20 moving NPCs as the menu backdrop, locally through the single-player game.
+        Menu.instance.singleplayer.AddNPCs( 20, Menu.instance.NPCs, Menu.instance.items, true );
 
         // Leaves the room, then the lobby, then disconnects, each only if still in that state.
         if( isMultiplayer )

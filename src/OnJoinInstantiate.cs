@@ -153,7 +153,7 @@ public class OnJoinInstantiate : MonoBehaviour
             {
                 // Networked NPCs arrive as "NPC(Clone)"; renaming them "NPC" handles each one
                 // once. Only non-master clients add them to npcList.
-                if(o.name == "NPC(Clone)" && o.GetComponentInParent<Transform>().name != "NPCs")
+                if(o.name == "NPC(Clone)" && ( o.transform.parent == null || o.transform.parent.name != "NPCs" ))
                 {
                     RectTransform campRect = o.GetComponent<RectTransform>();
                     campRect.SetParent(gameRect.transform);

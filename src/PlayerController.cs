@@ -638,7 +638,6 @@ public class PlayerController : MonoBehaviour
                             continue;
                         }
                     }
-                    addedThisDotOrLast = false;
                     screenAlone = false;
                     if (addedThisDotOrLast)
                     {
@@ -649,6 +648,7 @@ public class PlayerController : MonoBehaviour
                         else
                             texture.SetPixel(i - 1 - mix, 0, Color.clear);
                     }
+                    addedThisDotOrLast = false;
                 }
                 texture.Apply();
                 image.sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
@@ -681,7 +681,6 @@ public class PlayerController : MonoBehaviour
                             continue;
                         }
                     }
-                    addedThisDotOrLast = false;
                     screenAlone = false;
                     if (addedThisDotOrLast)
                     {
@@ -692,6 +691,7 @@ public class PlayerController : MonoBehaviour
                         else
                             texture.SetPixel(0, j - 1 - miy, Color.white);
                     }
+                    addedThisDotOrLast = false;
                 }
                 texture.Apply();
                 image.sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
@@ -1022,7 +1022,7 @@ public class PlayerController : MonoBehaviour
                 }
                 if (data[i].mix != -1 && data[i].max != -1 && data[i].miy != -1 && data[i].may != -1)
                 {
-                    for (x = data[i].mix; x < data[i].max; x++)
+                    for (x = data[i].mix; x <= data[i].max; x++)
                     {
                         y = data[i].miy - 1;
                         if (y >= 0 && !areaCopy[x][y])
@@ -1037,7 +1037,7 @@ public class PlayerController : MonoBehaviour
                             data.Add(RectangleFill(x + 1, y, 1));
                         }
                     }
-                    for (y = data[i].miy; y < data[i].may; y++)
+                    for (y = data[i].miy; y <= data[i].may; y++)
                     {
                         x = data[i].mix - 1;
                         if (x >= 0 && !areaCopy[x][y])

@@ -89,6 +89,7 @@ public class Shop : MonoBehaviour {
                 {
                     lastSkinToggle = t;
                     currentSkin = i;
+                    PlayerPrefs.SetInt("currentSkin", currentSkin);
                     Menu.instance.singleplayer.AddBackground();
                     ChangeTowelSkins();
                 }

@@ -90,6 +90,8 @@ public class NetworkTests : SceneTest
         Assert.Equal("You won!", TextOf("WinText"));
         Assert.InRange(int.Parse(TextOf("PercentText").TrimEnd('%')), 40, 79);
         Assert.False(scene.multiplayer.pauseButton.activeSelf);
+        Run("click WinScreen.OnOk");
+        Assert.Equal(20, scene.menu.NPCs.transform.childCount);
         NoScriptErrors();
     }
 

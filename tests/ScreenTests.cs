@@ -69,6 +69,9 @@ public class ScreenTests : SceneTest
         AssertSkin("sand", "towel_");
         Run("toggle SkinToggle1");
         AssertSkin("zombieSand", "zombietil_");
+        Start();
+        Run("click Menu.OnShop");
+        AssertSkin("zombieSand", "zombietil_");
         Run("toggle SkinToggle0");
         AssertSkin("sand", "towel_");
         Assert.Null(TextOf("BuyPopUpText"));

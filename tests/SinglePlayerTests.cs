@@ -1,6 +1,7 @@
 // Single-player tests: the menu, level select, a round, capture, win and loss, items, pause, and the rules they rest on.
 using System.Linq;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,35 @@ public class SinglePlayerTests : SceneTest
     string Screens()
     {
         return scene.Show().Split('\n')[0].Trim();
+    }
+
+    object Call(string method, params object[] args)
+    {
+        return typeof(PlayerController).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene.player, args);
+    }
+
+    // A 10 by 10 board where the given cells are taken.
+    void Board(params (int x, int y)[] taken)
+    {
+        PlayerController p = scene.player;
+        p.areaWidth = p.areaHeight = 10;
+        p.xScale = p.yScale = 1;
+        p.area = Enumerable.Range(0, 10).Select(x => new bool[10]).ToArray();
+        foreach ((int x, int y) in taken)
+        {
+            p.area[x][y] = true;
+        }
+        typeof(PlayerController).GetField("areaCopy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, p.area);
+    }
+
+    // The screen's pixels from the given ones on, along its length, after the check for a redundant screen.
+    Color[] Trimmed(float width, float height, int from, int count)
+    {
+        GameObject screen = new GameObject("Screen", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+        screen.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
+        Call("CheckScreenIfRedundant", screen);
+        Texture2D texture = screen.GetComponent<UnityEngine.UI.Image>().sprite.texture;
+        return Enumerable.Range(from, count).Select(i => height == 60 ? texture.GetPixel(i, 0) : texture.GetPixel(0, i)).ToArray();
     }
 
     static GameObject[] Tagged(string tag)
@@ -135,6 +165,12 @@ public class SinglePlayerTests : SceneTest
         Wait(1);
         Assert.Equal(": 4%", TextOf("AreaTakenText"));
         Assert.All(Tagged("Screen"), s => Assert.False(s.GetComponent<BoxCollider2D>().isTrigger));
+
+        // A screen covered on both sides is cleared from its first row on and past the first pixel of a run; the last pixel of a run stays.
+        Board((3, 2), (7, 2), (3, 3), (7, 3));
+        Assert.Equal(new[] { Color.clear, Color.white, Color.white }, Trimmed(2, 6, 0, 3));
+        Board((4, 0), (4, 9));
+        Assert.Equal(new[] { Color.white, Color.clear, Color.white }, Trimmed(6, 60, 1, 3));
         NoScriptErrors();
     }
 
@@ -295,6 +331,14 @@ public class SinglePlayerTests : SceneTest
         Assert.Equal(": 4%", TextOf("AreaTakenText"));
         Walk(-400, bottom, "W", 3);
         Assert.Equal(": 76%", TextOf("AreaTakenText"));
+
+        // A side that goes on past a rectangle only through its last column is counted too.
+        scene.singleplayer.npcList.Clear();
+        Board((0, 2), (0, 3), (1, 2), (1, 3), (0, 0), (0, 1), (1, 0), (1, 1), (2, 0), (2, 1));
+        scene.player.areaWidth = 3;
+        scene.player.areaHeight = 4;
+        List<PlayerController.RectFillData> side = new List<PlayerController.RectFillData> { new PlayerController.RectFillData(0, 2, 0, 1, 6) };
+        Assert.Equal(2L, Call("CheckForNewRectangles", side));
         NoScriptErrors();
     }
 
@@ -318,8 +362,7 @@ public class SinglePlayerTests : SceneTest
                 overlap |= !cells.Add(new Vector2((int)System.Math.Round(corner.x), (int)System.Math.Round(corner.y)));
                 overlap |= !cells.Add(new Vector2((int)System.Math.Round(far.x) - 1, (int)System.Math.Round(far.y) - 1));
             }
-            // Up to the 10 NPCs of level 18 every towel finds cells of its own; the 20 of the backdrop may not.
-            Assert.False(npcs <= 10 && overlap, npcs + " NPCs put towels on one cell");
+            Assert.False(overlap, npcs + " NPCs put towels on one cell");
         }
     }
 
