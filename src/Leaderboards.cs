@@ -37,42 +37,42 @@ public class Leaderboards : MonoBehaviour
     {
         string userName = string.Empty;
         int userIndex = 0;
-        // Both requests are asynchronous; the name comparison below can only match after this
-        // callback has set userName.
+        // Both requests are asynchronous; the leaderboard is asked for once this callback has set
+        // userName, so the name comparison below can find the player's own row.
         new AccountDetailsRequest().Send((response2) =>
         {
             userName = response2.DisplayName;
-        });
-        // Old rows are destroyed first so a repeated call does not stack two lists.
-        ClearEntries();
-        new LeaderboardDataRequest_highscoreLeaderboard().SetEntryCount(1000).Send((response) =>
-        {
-            var index = 0;
-            var yPosition = 0f;
-            foreach (var entry in response.Data)
+            // Old rows are destroyed first so a repeated call does not stack two lists.
+            ClearEntries();
+            new LeaderboardDataRequest_highscoreLeaderboard().SetEntryCount(1000).Send((response) =>
             {
-                GameObject leaderboardEntry = Instantiate(leaderboardEntryPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-                leaderboardEntry.transform.SetParent(transform);
-                leaderboardEntry.transform.localScale = Vector3.one;
-                // Rows step down 150 units from -200: row 0 sits at -200, row 2 at -500.
-                leaderboardEntry.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, -200 + index * -150, 0);
-                leaderboardEntry.GetComponent<LeaderboardEntry>().rankString = entry.Rank.ToString();
-                leaderboardEntry.GetComponent<LeaderboardEntry>().usernameString = entry.UserName.ToString();
-                leaderboardEntry.GetComponent<LeaderboardEntry>().scoreString = entry.GetNumberValue("score").ToString();
-                yPosition = leaderboardEntry.transform.localPosition.y;
-                entries.Add(leaderboardEntry);
-                // With no matching name userIndex stays 0, the same as the top row.
-                if (entry.UserName.ToString() == userName)
-                        userIndex = index;
-                index++;
-            }
+                var index = 0;
+                var yPosition = 0f;
+                foreach (var entry in response.Data)
+                {
+                    GameObject leaderboardEntry = Instantiate(leaderboardEntryPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    leaderboardEntry.transform.SetParent(transform);
+                    leaderboardEntry.transform.localScale = Vector3.one;
+                    // Rows step down 150 units from -200: row 0 sits at -200, row 2 at -500.
+                    leaderboardEntry.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, -200 + index * -150, 0);
+                    leaderboardEntry.GetComponent<LeaderboardEntry>().rankString = entry.Rank.ToString();
+                    leaderboardEntry.GetComponent<LeaderboardEntry>().usernameString = entry.UserName.ToString();
+                    leaderboardEntry.GetComponent<LeaderboardEntry>().scoreString = entry.GetNumberValue("score").ToString();
+                    yPosition = leaderboardEntry.transform.localPosition.y;
+                    entries.Add(leaderboardEntry);
+                    // With no matching name userIndex stays 0, the same as the top row.
+                    if (entry.UserName.ToString() == userName)
+                            userIndex = index;
+                    index++;
+                }
 
-            // index now equals the row count; with 3 rows this gives -600, 100 below the last row
-            // at -500.
-            myScoreObject.transform.localPosition = new Vector3(0, -150 + index * -150, -85);
-            Score.instance.loginButton.SetActive(false);
-            Debug.Log("User index: " + userIndex);
-            Score.instance.ChangeSize(index - 2, userIndex );
+                // index now equals the row count; with 3 rows this gives -600, 100 below the last row
+                // at -500.
+                myScoreObject.transform.localPosition = new Vector3(0, -150 + index * -150, -85);
+                Score.instance.loginButton.SetActive(false);
+                Debug.Log("User index: " + userIndex);
+                Score.instance.ChangeSize(index - 2, userIndex );
+            });
         });
     }
 

@@ -105,6 +105,7 @@ public class PlayerController : MonoBehaviour
             }
         }
         texture.Apply();
+        Destroy(image.texture);
         image.texture = texture;
     }
     public void NewVariables()

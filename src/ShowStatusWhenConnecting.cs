@@ -34,6 +34,7 @@ public class ShowStatusWhenConnecting : MonoBehaviour {
         // blank-initialised data.
         texture.Apply();
         OnJoinInstantiate ss = this.GetComponent<OnJoinInstantiate>();
+        Destroy(ss.rawImage.texture);
         ss.rawImage.texture = texture;
         ss.joined = false;
         ss.inGame = false;
