@@ -69,7 +69,7 @@ public class Menu : MonoBehaviour
     public void StartGame(int level)
     {
         UIManager.instance.currentLevel = level;
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         singleplayer.gameObject.SetActive(true);
         singleplayer.NewGame();
         // The menu hides itself once the round has started.
@@ -93,7 +93,7 @@ public class Menu : MonoBehaviour
         onJoin.borders[0].transform.localPosition = singleplayer.player.borders[0].transform.localPosition;
         onJoin.borders[1].transform.localPosition = singleplayer.player.borders[1].transform.localPosition;
         onJoin.rawImage.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f); 
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         multiplayer.gameObject.SetActive(true);
         // A player left from an earlier round is named "PlayerForMulti" (local) or
         // "PlayerForMulti(Clone)" (remote); if either exists, multiplayer.player is destroyed.
@@ -126,38 +126,38 @@ public class Menu : MonoBehaviour
 
     public void OnPlay()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         // Play toggles the popup rather than only opening it.
         popUp.SetActive(!popUp.activeSelf);
     }
 
     public void OnTutorial()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         Tutorial.instance.gameObject.SetActive(true);
     }
 
     public void OnShop()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         Shop.instance.gameObject.SetActive(true);
     }
 
     public void OnLeaderboards()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         Score.instance.gameObject.SetActive(true);
     }
 
     public void TwitterShare()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         SPShareUtility.TwitterShare("I'm playing #MyBeach!");
     }
 
     public void FacebookShare()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         SPShareUtility.FacebookShare("I'm playing #MyBeach!");
     }
 }

@@ -101,7 +101,7 @@ public class OnJoinInstantiate : MonoBehaviour
     {
         joined = false;
         inGame = false;
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         // Leave the room, then the lobby, then disconnect; each step is skipped when not in that
         // state.
         if (PhotonNetwork.inRoom)

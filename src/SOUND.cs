@@ -1,4 +1,4 @@
-// Indices into UIManager.sounds for the sounds that Game plays by name.
+// Indices into UIManager.sounds for the sounds that the scripts play by name.
 public static class SOUND
 {
     public const int CLICK = 0;

@@ -48,7 +48,7 @@ public class Score : MonoBehaviour {
 
     public void OnBack()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         gameObject.SetActive(false);
         Menu.instance.gameObject.SetActive(true);
     }

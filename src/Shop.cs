@@ -127,7 +127,7 @@ public class Shop : MonoBehaviour {
 
     public void OnRemoveAds()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         if (!buying && !noAds)
         {
             buyingSkin = -1;
@@ -144,7 +144,7 @@ public class Shop : MonoBehaviour {
     public void OnConfirmClick()
     {
         Debug.Log("OnConfirmClick");
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         buying = true;
         if (buyingSkin == -1)
             UnibillScript.instance.BuyItem(0);
@@ -187,7 +187,7 @@ public class Shop : MonoBehaviour {
 
     public void CancelBuy()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         buying = false;
         if (buyingSkin > 0)
             lastSkinToggle.isOn = true;
@@ -201,7 +201,7 @@ public class Shop : MonoBehaviour {
 
     public void OnMenu()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         gameObject.SetActive(false);
         Menu.instance.gameObject.SetActive(true);
     }

@@ -11,7 +11,7 @@ public class Tutorial : MonoBehaviour {
 
     public void OnMenu()
     {
-        UIManager.instance.PlaySound(0);
+        UIManager.instance.PlaySound(SOUND.CLICK);
         gameObject.SetActive(false);
         Menu.instance.gameObject.SetActive(true);
     }
