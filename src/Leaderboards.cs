@@ -47,10 +47,9 @@ public class Leaderboards : MonoBehaviour
             new LeaderboardDataRequest_highscoreLeaderboard().SetEntryCount(1000).Send((response) =>
             {
                 var index = 0;
-                var yPosition = 0f;
                 foreach (var entry in response.Data)
                 {
-                    GameObject leaderboardEntry = Instantiate(leaderboardEntryPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject leaderboardEntry = Instantiate(leaderboardEntryPrefab, Vector3.zero, Quaternion.identity);
                     leaderboardEntry.transform.SetParent(transform);
                     leaderboardEntry.transform.localScale = Vector3.one;
                     // Rows step down 150 units from -200: row 0 sits at -200, row 2 at -500.
@@ -58,7 +57,6 @@ public class Leaderboards : MonoBehaviour
                     leaderboardEntry.GetComponent<LeaderboardEntry>().rankString = entry.Rank.ToString();
                     leaderboardEntry.GetComponent<LeaderboardEntry>().usernameString = entry.UserName.ToString();
                     leaderboardEntry.GetComponent<LeaderboardEntry>().scoreString = entry.GetNumberValue("score").ToString();
-                    yPosition = leaderboardEntry.transform.localPosition.y;
                     entries.Add(leaderboardEntry);
                     // With no matching name userIndex stays 0, the same as the top row.
                     if (entry.UserName.ToString() == userName)

@@ -54,11 +54,11 @@ public class OnJoinInstantiate : MonoBehaviour
         {
             // PhotonNetwork.Instantiate loads by prefab name, so ObjectToInstantiate must be a
             // prefab Photon can load under that name.
-            newObj = (GameObject)PhotonNetwork.Instantiate(this.ObjectToInstantiate.name, Position, Quaternion.identity, 0, null);
+            newObj = PhotonNetwork.Instantiate(this.ObjectToInstantiate.name, Position, Quaternion.identity, 0, null);
         }
         else
         {
-            newObj = (GameObject)PhotonNetwork.InstantiateSceneObject(this.ObjectToInstantiate.name, Position, Quaternion.identity, 0, null);
+            newObj = PhotonNetwork.InstantiateSceneObject(this.ObjectToInstantiate.name, Position, Quaternion.identity, 0, null);
         }
         inGame = false;
         

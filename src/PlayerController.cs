@@ -136,8 +136,8 @@ public class PlayerController : MonoBehaviour
         maxY = borders[3].transform.localPosition.y;
         needNewScreen = false;
         direction = string.Empty;
-        areaWidth = (int)((float)Screen.width * maxX / gameCanvas.GetComponent<RectTransform>().rect.size.x);
-        areaHeight = (int)((float)Screen.height * (maxY - minY) / 2 / gameCanvas.GetComponent<RectTransform>().rect.size.y);
+        areaWidth = (int)(Screen.width * maxX / gameCanvas.GetComponent<RectTransform>().rect.size.x);
+        areaHeight = (int)(Screen.height * (maxY - minY) / 2 / gameCanvas.GetComponent<RectTransform>().rect.size.y);
         maxPoints = areaWidth * areaHeight;
         currentPoints = 0;
         area = new bool[areaWidth][];
@@ -422,7 +422,7 @@ public class PlayerController : MonoBehaviour
                                 Vector3 playerSpot = gameObject.transform.localPosition;
                                 gameObject.transform.localPosition = lastPosition;
                                 if (!game.isMultiplayer)
-                                    currentScreen = Instantiate(screenPrefab) as GameObject;
+                                    currentScreen = Instantiate(screenPrefab);
                                 else
                                     currentScreen = PhotonNetwork.Instantiate(screenPrefab.name, new Vector3(0f, 0f, 0f), Quaternion.identity, 0);
                                 currentScreenRect = currentScreen.GetComponent<RectTransform>();

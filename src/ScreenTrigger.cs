@@ -58,17 +58,17 @@ public class ScreenTrigger : MonoBehaviour {
                 size = new Vector2(x, y);
                 rectTransform.sizeDelta = size;
                 gameObject.layer = (int)stream.ReceiveNext();
-                gameObject.tag = (string)stream.ReceiveNext(); ;
+                gameObject.tag = (string)stream.ReceiveNext();
                 bool beenDetected = (bool)stream.ReceiveNext();
 
                 collider.isTrigger = false;
                 if (x > y)
                 {
-                    collider.size = new Vector2(x, (float)y / 8);
+                    collider.size = new Vector2(x, y / 8);
                 }
                 else
                 {
-                    collider.size = new Vector2((float)x / 8, y);
+                    collider.size = new Vector2(x / 8, y);
                 }
                 if (beenDetected)
                 {
