@@ -368,7 +368,7 @@ public class Game : MonoBehaviour {
 
             // 1 makes a vertical 1x2 towel; 0 and 2 make horizontal 2x1 ones. The same value picks
             // the sprite.
-            int randomTemp = Random.Range( 0, 3 );
+            int towelType = Random.Range( 0, 3 );
             rectTile = newTile.GetComponent<RectTransform>();
 
             int tileX = i * distanceX % ( screenCountX - 2 ) + Random.Range( 1, ( distanceX - 1 ) );
@@ -380,7 +380,7 @@ public class Game : MonoBehaviour {
             int firstX = tileX;
             // The scan stops if it wraps back to the cell just before the start.
             int lastY = ( tileY - 1 );
-            if(randomTemp == 1)
+            if(towelType == 1)
             {
                 rectTile.sizeDelta = new Vector2( tileWidth, tileWidth * 2 );
                 horizontal=0;
@@ -481,12 +481,12 @@ public class Game : MonoBehaviour {
             newspriteRenderer = newTile.GetComponent<Image>();
             if(currentSkin==0)
             {
-                newspriteRenderer.sprite = towelSprites[randomTemp];
+                newspriteRenderer.sprite = towelSprites[towelType];
             }
             else
             {
-                // Zombie towels use entries 7..9, matching randomTemp 0..2.
-                newspriteRenderer.sprite = UIManager.instance.zombieBackgroundSprites[7+randomTemp];
+                // Zombie towels use entries 7..9, matching towelType 0..2.
+                newspriteRenderer.sprite = UIManager.instance.zombieBackgroundSprites[7+towelType];
             }
 
             rectNpc = newNpc.GetComponent<RectTransform>();
@@ -506,7 +506,7 @@ public class Game : MonoBehaviour {
     }
 
     /// <summary>
-    /// Places one bear and the castles, or mines in the zombie skin, plus a med kit there. It then
+    /// Places one beer and the castles, or mines in the zombie skin, plus a med kit there. It then
     /// fills about a fifth of the free cells with decor towels. Needs the tileFree built by
     /// AddNPCs.
     /// </summary>
@@ -515,9 +515,9 @@ public class Game : MonoBehaviour {
         int currentSkin = Shop.instance.currentSkin;
 
         // Integer Random.Range excludes the upper bound, so this is always 1.
-        int numberOfHearts = Random.Range( 1, 2 );
+        int numberOfBeers = Random.Range( 1, 2 );
 
-        int howManyBoosters = numberOfCastles + numberOfHearts;
+        int howManyBoosters = numberOfCastles + numberOfBeers;
         List<GameObject> boostersList = new List<GameObject>();
 
 
@@ -530,7 +530,7 @@ public class Game : MonoBehaviour {
 
         for( int i = 0; i < howManyBoosters; i++ )
         {
-            if( i < numberOfHearts )
+            if( i < numberOfBeers )
             {
                 if(!isMultiplayer)
                 {

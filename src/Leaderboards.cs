@@ -39,9 +39,9 @@ public class Leaderboards : MonoBehaviour
         int userIndex = 0;
         // Both requests are asynchronous; the leaderboard is asked for once this callback has set
         // userName, so the name comparison below can find the player's own row.
-        new AccountDetailsRequest().Send((response2) =>
+        new AccountDetailsRequest().Send((accountResponse) =>
         {
-            userName = response2.DisplayName;
+            userName = accountResponse.DisplayName;
             // Old rows are destroyed first so a repeated call does not stack two lists.
             ClearEntries();
             new LeaderboardDataRequest_highscoreLeaderboard().SetEntryCount(1000).Send((response) =>

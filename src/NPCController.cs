@@ -25,7 +25,7 @@ public class NPCController : MonoBehaviour
 
     int spriteId;
 
-    int pom;
+    int directionIndex;
 
     int whichNpc;
 
@@ -73,17 +73,17 @@ public class NPCController : MonoBehaviour
         // Reads must take the values in the same order and types as these writes.
         if (stream.isWriting)
         {
-            stream.SendNext(pom);
+            stream.SendNext(directionIndex);
             stream.SendNext(hori);
             stream.SendNext(vert);
         }
         else
         {
-            pom = (int)stream.ReceiveNext();
+            directionIndex = (int)stream.ReceiveNext();
             hori = (int)stream.ReceiveNext();
             vert = (int)stream.ReceiveNext();
-            // receiving lets a remote copy animate from the received pom without setting its own
-            // velocity.
+            // receiving lets a remote copy animate from the received directionIndex without setting
+            // its own velocity.
             receiving = true;
         }
     }
@@ -105,8 +105,8 @@ public class NPCController : MonoBehaviour
         if(canGo)
         {
             rig.isKinematic = false;
-            // pom packs the direction: left-down 0, right-down 2, left-up 4, right-up 6.
-            pom = 1 + hori + 2 * (1 + vert);
+            // directionIndex packs the direction: left-down 0, right-down 2, left-up 4, right-up 6.
+            directionIndex = 1 + hori + 2 * (1 + vert);
             rig.velocity = new Vector2(hori * speed, vert * speed);
             gameObject.transform.rotation = new Quaternion(0, 0, 0, 0);
         }
@@ -123,9 +123,9 @@ public class NPCController : MonoBehaviour
                 timer = spriteTime;
             }
             // Skin 0 offsets 0, 4 or 8 inside the look's 12-sprite block: look 2, right-down,
-            // frame 1 gives 4+1+24 = 29. Other skins add 4 * whichNpc below: look 3, pom 0, frame
-            // 1 gives 12+40+1 = 53.
-            switch (pom)
+            // frame 1 gives 4+1+24 = 29. Other skins add 4 * whichNpc below: look 3, directionIndex
+            // 0, frame 1 gives 12+40+1 = 53.
+            switch (directionIndex)
             {
                 case 0:
                     if (skinId == 0)

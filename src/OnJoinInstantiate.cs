@@ -155,18 +155,18 @@ public class OnJoinInstantiate : MonoBehaviour
                 // once. Only non-master clients add them to npcList.
                 if(o.name == "NPC(Clone)" && ( o.transform.parent == null || o.transform.parent.name != "NPCs" ))
                 {
-                    RectTransform campRect = o.GetComponent<RectTransform>();
-                    campRect.SetParent(gameRect.transform);
-                    campRect.localScale = new Vector3(1f, 1f, 1f);
+                    RectTransform objectRect = o.GetComponent<RectTransform>();
+                    objectRect.SetParent(gameRect.transform);
+                    objectRect.localScale = new Vector3(1f, 1f, 1f);
                     o.name = "NPC";
                     if(!PhotonNetwork.isMasterClient)
                         game.npcList.Add(o);
                 }
                 else if(o.name != "NPC(Clone)" && o.name != "NPC")
                 {
-                    RectTransform campRect = o.GetComponent<RectTransform>();
-                    campRect.SetParent(game.items.transform);
-                    campRect.localScale = new Vector3(1f, 1f, 1f);
+                    RectTransform objectRect = o.GetComponent<RectTransform>();
+                    objectRect.SetParent(game.items.transform);
+                    objectRect.localScale = new Vector3(1f, 1f, 1f);
                     o.name = "Item";
                 }
                     
@@ -183,9 +183,9 @@ public class OnJoinInstantiate : MonoBehaviour
             game.NewGame();
             playerController.NewVariables();
             GameObject playerForMulti2 = GameObject.Find("PlayerForMulti(Clone)");
-            RectTransform camp2Rect = playerForMulti2.GetComponent<RectTransform>();
-            camp2Rect.SetParent(gameRect.transform);
-            camp2Rect.localScale = new Vector3(1f, 1f, 1f);
+            RectTransform opponentRect = playerForMulti2.GetComponent<RectTransform>();
+            opponentRect.SetParent(gameRect.transform);
+            opponentRect.localScale = new Vector3(1f, 1f, 1f);
             playerController2 = playerForMulti2.GetComponent<PlayerController>();
             // The opponent shares the local image, area, borders and speed, and its mainPlayer
             // points to the local controller.
@@ -211,9 +211,9 @@ public class OnJoinInstantiate : MonoBehaviour
             // Renamed "Item" so each spawned item is moved only once.
             if (o.name == "ColdBeer(Clone)")
             {
-                RectTransform campRect = o.GetComponent<RectTransform>();
-                campRect.SetParent(game.items.transform);
-                campRect.localScale = new Vector3(1f, 1f, 1f);
+                RectTransform objectRect = o.GetComponent<RectTransform>();
+                objectRect.SetParent(game.items.transform);
+                objectRect.localScale = new Vector3(1f, 1f, 1f);
                 o.name = "Item";
             }
         }
@@ -222,9 +222,9 @@ public class OnJoinInstantiate : MonoBehaviour
         {
             if (o.name == "SandCastle(Clone)")
             {
-                RectTransform campRect = o.GetComponent<RectTransform>();
-                campRect.SetParent(game.items.transform);
-                campRect.localScale = new Vector3(1f, 1f, 1f);
+                RectTransform objectRect = o.GetComponent<RectTransform>();
+                objectRect.SetParent(game.items.transform);
+                objectRect.localScale = new Vector3(1f, 1f, 1f);
                 o.name = "Item";
             }
         }
@@ -232,9 +232,9 @@ public class OnJoinInstantiate : MonoBehaviour
         {
             if (o.name == "Screen(Clone)")
             {
-                RectTransform campRect = o.GetComponent<RectTransform>();
-                campRect.SetParent(gameRect.transform);
-                campRect.localScale = new Vector3(1f, 1f, 1f);
+                RectTransform objectRect = o.GetComponent<RectTransform>();
+                objectRect.SetParent(gameRect.transform);
+                objectRect.localScale = new Vector3(1f, 1f, 1f);
                 o.name = "Screen";
             }
         }
@@ -243,9 +243,9 @@ public class OnJoinInstantiate : MonoBehaviour
         {
             if (o.name == "Screen(Clone)")
             {
-                RectTransform campRect = o.GetComponent<RectTransform>();
-                campRect.SetParent(gameRect.transform);
-                campRect.localScale = new Vector3(1f, 1f, 1f);
+                RectTransform objectRect = o.GetComponent<RectTransform>();
+                objectRect.SetParent(gameRect.transform);
+                objectRect.localScale = new Vector3(1f, 1f, 1f);
                 o.name = "Screen";
             }
         }

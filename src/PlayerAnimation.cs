@@ -55,7 +55,7 @@ public class PlayerAnimation : MonoBehaviour {
         NewVariables();
 	}
 
-    static Dictionary<string, int> gg = new Dictionary<string, int>()
+    static Dictionary<string, int> spriteIndexByName = new Dictionary<string, int>()
     {
         {"Sprite_0", 0},
         {"Sprite_1", 1},
@@ -155,7 +155,7 @@ public class PlayerAnimation : MonoBehaviour {
         {"Sprite_96", 96},
     };
 
-    static Dictionary<string, int> gh = new Dictionary<string, int>()
+    static Dictionary<string, int> playerSpriteIndexByName = new Dictionary<string, int>()
     {
         {"PlayerSprite_0", 0},
         {"PlayerSprite_1", 1},

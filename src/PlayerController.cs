@@ -842,8 +842,8 @@ public class PlayerController : MonoBehaviour
         }
         texture.Apply();
         rawImage.texture = texture;
-        IntVector2 Javelo = new IntVector2(currentScreenPoints[0].x - currentScreenPoints[currentScreenPoints.Count - 1].x, currentScreenPoints[0].y - currentScreenPoints[currentScreenPoints.Count - 1].y);
-        if (Mathf.Abs(Javelo.x) > maxX / 100 || Mathf.Abs(Javelo.y) > maxY / 100 || currentScreenPoints.Count > 3)
+        IntVector2 endToStart = new IntVector2(currentScreenPoints[0].x - currentScreenPoints[currentScreenPoints.Count - 1].x, currentScreenPoints[0].y - currentScreenPoints[currentScreenPoints.Count - 1].y);
+        if (Mathf.Abs(endToStart.x) > maxX / 100 || Mathf.Abs(endToStart.y) > maxY / 100 || currentScreenPoints.Count > 3)
         {
             UIManager.instance.PlaySound(1);
             RectangleScanLineFill(paintColor);
@@ -870,10 +870,10 @@ public class PlayerController : MonoBehaviour
         {
             if (currentPointsDirection[i].y != 0)
             {
-                Vector2 base12Point = new Vector2((currentScreenPoints[i].x + currentScreenPoints[i + 1].x) / 2, (currentScreenPoints[i].y + currentScreenPoints[i + 1].y) / 2);
-                int xRight = (int)(base12Point.x + currentPointsDirection[i].y * 4);
-                int xLeft = (int)(base12Point.x - currentPointsDirection[i].y * 4);
-                int y = (int)base12Point.y;
+                Vector2 middlePoint = new Vector2((currentScreenPoints[i].x + currentScreenPoints[i + 1].x) / 2, (currentScreenPoints[i].y + currentScreenPoints[i + 1].y) / 2);
+                int xRight = (int)(middlePoint.x + currentPointsDirection[i].y * 4);
+                int xLeft = (int)(middlePoint.x - currentPointsDirection[i].y * 4);
+                int y = (int)middlePoint.y;
                 rightScreenData.Add(RectangleFill(xRight, y, (int)currentPointsDirection[i].y));
                 rightPointsCount += rightScreenData[rightScreenData.Count - 1].points;
                 leftScreenData.Add(RectangleFill(xLeft, y, -(int)currentPointsDirection[i].y));
@@ -881,12 +881,12 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                Vector2 base12Point = new Vector2((currentScreenPoints[i].x + currentScreenPoints[i + 1].x) / 2, (currentScreenPoints[i].y + currentScreenPoints[i + 1].y) / 2);
+                Vector2 middlePoint = new Vector2((currentScreenPoints[i].x + currentScreenPoints[i + 1].x) / 2, (currentScreenPoints[i].y + currentScreenPoints[i + 1].y) / 2);
                 int yRight, yLeft;
                 if (currentScreenPoints.Count == 2)
                 {
-                    yRight = (int)(base12Point.y + 4);
-                    yLeft = (int)(base12Point.y - 4);
+                    yRight = (int)(middlePoint.y + 4);
+                    yLeft = (int)(middlePoint.y - 4);
                 }
                 else
                 {
@@ -897,8 +897,8 @@ public class PlayerController : MonoBehaviour
                         {
                             leftOrRight = -leftOrRight;
                         }
-                        yRight = (int)(base12Point.y + leftOrRight * 4);
-                        yLeft = (int)(base12Point.y - leftOrRight * 4);
+                        yRight = (int)(middlePoint.y + leftOrRight * 4);
+                        yLeft = (int)(middlePoint.y - leftOrRight * 4);
                     }
                     else
                     {
@@ -907,11 +907,11 @@ public class PlayerController : MonoBehaviour
                         {
                             leftOrRight = -leftOrRight;
                         }
-                        yRight = (int)(base12Point.y + leftOrRight * 4);
-                        yLeft = (int)(base12Point.y - leftOrRight * 4);
+                        yRight = (int)(middlePoint.y + leftOrRight * 4);
+                        yLeft = (int)(middlePoint.y - leftOrRight * 4);
                     }
                 }
-                int x = (int)base12Point.x;
+                int x = (int)middlePoint.x;
                 rightScreenData.Add(RectangleFill(x + 1, yRight, 1));
                 rightScreenData.Add(RectangleFill(x, yRight, -1));
                 rightPointsCount += rightScreenData[rightScreenData.Count - 2].points;

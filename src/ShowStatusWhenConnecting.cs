@@ -33,11 +33,11 @@ public class ShowStatusWhenConnecting : MonoBehaviour {
         // Without Apply the transparent pixel never reaches the GPU, so the RawImage keeps showing
         // blank-initialised data.
         texture.Apply();
-        OnJoinInstantiate ss = this.GetComponent<OnJoinInstantiate>();
-        Destroy(ss.rawImage.texture);
-        ss.rawImage.texture = texture;
-        ss.joined = false;
-        ss.inGame = false;
+        OnJoinInstantiate onJoin = this.GetComponent<OnJoinInstantiate>();
+        Destroy(onJoin.rawImage.texture);
+        onJoin.rawImage.texture = texture;
+        onJoin.joined = false;
+        onJoin.inGame = false;
     }
 
     // Update is called once per frame

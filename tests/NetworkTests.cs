@@ -171,7 +171,7 @@ public class NetworkTests : SceneTest
         NPCController npc = Npcs.Select(n => n.GetComponent<NPCController>()).First(n => (int)Get(n, "hori") != (int)Get(n, "vert"));
         NPCController npcCopy = UnityEngine.Object.Instantiate(npc.gameObject).GetComponent<NPCController>();
         Serialize(npc, npcCopy);
-        foreach (string field in new[] { "pom", "hori", "vert" })
+        foreach (string field in new[] { "directionIndex", "hori", "vert" })
         {
             Assert.Equal(Get(npc, field), Get(npcCopy, field));
         }
