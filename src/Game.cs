@@ -210,8 +210,6 @@ public class Game : MonoBehaviour {
         paused = false;
         pauseButton.SetActive(true);
 
-        int currentSkin = Shop.instance.currentSkin;
-
         UIManager.instance.PlayMusic();
         gameOver = false;
         gameText.gameObject.SetActive(true);
@@ -594,8 +592,6 @@ public class Game : MonoBehaviour {
             int tileX = i * distanceX % ( screenCountX - 2 ) + Random.Range( 1, distanceX );
             int tileY = Random.Range( 2, ( howManyTiles - 2 ) );
 
-            int horizontal = 1;
-            int vertical = 0;
             int firstX = tileX;
             int lastY = ( tileY - 1 );
 

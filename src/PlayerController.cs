@@ -196,7 +196,6 @@ public class PlayerController : MonoBehaviour
         else
         {
             #endregion Standartization
-            bool swipeOccured = false;
             if (Input.touchCount > 0)
             {
                 if (Input.GetTouch(0).phase == TouchPhase.Began)
@@ -227,7 +226,6 @@ public class PlayerController : MonoBehaviour
                                 {
                                     direction = "left";
                                     needNewScreen = true;
-                                    swipeOccured = true;
                                 }
                             }
                             if (isHorizontal && dist.x > 0 && direction != "right")
@@ -239,7 +237,6 @@ public class PlayerController : MonoBehaviour
                                 {
                                     direction = "right";
                                     needNewScreen = true;
-                                    swipeOccured = true;
                                 }
                             }
                             if (!isHorizontal && dist.y > 0 && direction != "up")
@@ -251,7 +248,6 @@ public class PlayerController : MonoBehaviour
                                 {
                                     direction = "up";
                                     needNewScreen = true;
-                                    swipeOccured = true;
                                 }
                             }
                             if (!isHorizontal && dist.y < 0 && direction != "down")
@@ -263,7 +259,6 @@ public class PlayerController : MonoBehaviour
                                 {
                                     direction = "down";
                                     needNewScreen = true;
-                                    swipeOccured = true;
                                 }
                             }
                         }
@@ -279,7 +274,6 @@ public class PlayerController : MonoBehaviour
                 {
                     direction = "left";
                     needNewScreen = true;
-                    swipeOccured = true;
                 }
             }
             if (Input.GetKeyDown(KeyCode.D) && direction != "right")
@@ -291,7 +285,6 @@ public class PlayerController : MonoBehaviour
                 {
                     direction = "right";
                     needNewScreen = true;
-                    swipeOccured = true;
                 }
             }
             if (Input.GetKeyDown(KeyCode.W) && direction != "up")
@@ -303,7 +296,6 @@ public class PlayerController : MonoBehaviour
                 {
                     direction = "up";
                     needNewScreen = true;
-                    swipeOccured = true;
                 }
             }
             if (Input.GetKeyDown(KeyCode.S) && direction != "down")
@@ -315,7 +307,6 @@ public class PlayerController : MonoBehaviour
                 {
                     direction = "down";
                     needNewScreen = true;
-                    swipeOccured = true;
                 }
 
             }
